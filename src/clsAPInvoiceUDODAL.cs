@@ -231,7 +231,7 @@ namespace PDFScannerCore
 
 
                     sbQuery = new StringBuilder();
-                    sbQuery.Append(" Select \"LineId\" \"U_Appr\",\"U_ApprRem\" ,\"U_ApprStat\"  ");
+                    sbQuery.Append(" Select \"LineId\",\"U_Appr\",\"U_ApprRem\" ,\"U_ApprStat\"  ");
                     sbQuery.Append(" from \"" + EscapeIdentifier(dbName) + "\".\"@APINVOICE2\" T0 ");
                     sbQuery.Append(" where T0.\"DocEntry\" = '" + EscapeValue(docEntry) + "'");
                     query = sbQuery.ToString();
@@ -525,7 +525,7 @@ namespace PDFScannerCore
                         _returnList = AddInvoice(_document, B1SESSION);
                         if (!_returnList[0].ReturnType)
                         {
-                            GetRecord("UPDATE \"" + EscapeIdentifier(dataBase) + "\".\"@APINVOICE\" SET \"U_IsAppr2\" = NULL WHERE \"DocEntry\" = '" + EscapeValue(_document.DocEntry) + "'");
+                            GetRecord("UPDATE \"" + EscapeIdentifier(dataBase) + "\".\"@APINVOICE\" SET \"U_IsAppr1\" = NULL WHERE \"DocEntry\" = '" + EscapeValue(_document.DocEntry) + "'");
                         }
                     }
                     else if (_document.U_IsAppr2 == "Y" && string.IsNullOrEmpty(_document.U_IsAppr3))
@@ -541,7 +541,7 @@ namespace PDFScannerCore
                         _returnList = AddInvoice(_document, B1SESSION);
                         if (!_returnList[0].ReturnType)
                         {
-                            GetRecord("UPDATE \"" + EscapeIdentifier(dataBase) + "\".\"@APINVOICE\" SET \"U_IsAppr2\" = NULL WHERE \"DocEntry\" = '" + EscapeValue(_document.DocEntry) + "'");
+                            GetRecord("UPDATE \"" + EscapeIdentifier(dataBase) + "\".\"@APINVOICE\" SET \"U_IsAppr3\" = NULL WHERE \"DocEntry\" = '" + EscapeValue(_document.DocEntry) + "'");
                         }
                     }
                 }
