@@ -31,6 +31,22 @@ app.Use(async (http, next) =>
     }
 });
 
+// Every call but Login needs the session cookie of a logged-in company.
+app.Use(async (http, next) =>
+{
+    string sessionId = http.Request.Cookies["B1SESSION"];
+    string company = null;
+    if (sessionId != null)
+        sessions.TryGetValue(sessionId, out company);
+    if (company == null && http.Request.Path != "/b1s/v1/Login")
+    {
+        await Error(401, "Invalid session").ExecuteAsync(http);
+        return;
+    }
+    http.Items["company"] = company;
+    await next(http);
+});
+
 app.MapPost("/b1s/v1/Login", async (HttpContext http) =>
 {
     JsonObject body = await ReadBody(http);
@@ -56,9 +72,7 @@ app.MapGet("/b1s/v1/ProfitCenters", (HttpContext http) =>
 app.MapPost("/b1s/v1/APINVOICE", async (HttpContext http) =>
 {
     JsonObject body = await ReadBody(http);
-    string company = Session(http);
-    if (company == null)
-        return Error(401, "Invalid session");
+    string company = (string)http.Items["company"];
     lock (writeLock)
     {
         using NpgsqlConnection conn = Open();
@@ -76,9 +90,7 @@ app.MapPost("/b1s/v1/APINVOICE", async (HttpContext http) =>
 app.MapMethods("/b1s/v1/APINVOICE({docEntry:int})", new[] { "PATCH" }, async (HttpContext http, int docEntry) =>
 {
     JsonObject body = await ReadBody(http);
-    string company = Session(http);
-    if (company == null)
-        return Error(401, "Invalid session");
+    string company = (string)http.Items["company"];
     bool replace = http.Request.Headers["B1S-ReplaceCollectionsOnPatch"] == "true";
     lock (writeLock)
     {
@@ -103,9 +115,7 @@ app.MapMethods("/b1s/v1/APINVOICE({docEntry:int})", new[] { "PATCH" }, async (Ht
 app.MapPost("/b1s/v1/PurchaseInvoices", async (HttpContext http) =>
 {
     JsonObject body = await ReadBody(http);
-    string company = Session(http);
-    if (company == null)
-        return Error(401, "Invalid session");
+    string company = (string)http.Items["company"];
     lock (writeLock)
     {
         using NpgsqlConnection conn = Open();
@@ -155,12 +165,6 @@ async Task<JsonObject> ReadBody(HttpContext http)
     return (JsonObject)await JsonNode.ParseAsync(http.Request.Body);
 }
 
-string Session(HttpContext http)
-{
-    string sessionId = http.Request.Cookies["B1SESSION"];
-    return sessionId != null && sessions.TryGetValue(sessionId, out string company) ? company : null;
-}
-
 NpgsqlConnection Open()
 {
     NpgsqlConnection conn = new NpgsqlConnection(connectionString);
@@ -201,9 +205,7 @@ string Text(JsonNode node)
 
 IResult List(HttpContext http, string sql)
 {
-    string company = Session(http);
-    if (company == null)
-        return Error(401, "Invalid session");
+    string company = (string)http.Items["company"];
     using NpgsqlConnection conn = Open();
     using NpgsqlCommand command = new NpgsqlCommand(string.Format(sql, Quote(company)), conn);
     using NpgsqlDataReader reader = command.ExecuteReader();
