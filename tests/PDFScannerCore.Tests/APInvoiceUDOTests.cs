@@ -1,7 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using Npgsql;
 using Xunit;
@@ -12,10 +15,12 @@ namespace PDFScannerCore.Tests
     {
         private const string List = "api/APInvoiceUDO/{0}?userCode={1}&dbName=COMPANY_A";
         private readonly HttpClient client;
+        private readonly string webRootPath;
 
         public APInvoiceUDOTests(ProductionFactory factory)
         {
             client = factory.CreateClient();
+            webRootPath = factory.Services.GetRequiredService<IWebHostEnvironment>().WebRootPath;
         }
 
         /// <summary>
@@ -92,6 +97,22 @@ namespace PDFScannerCore.Tests
             Assert.Equal(165.0, (double)details["u_DocTotal"]);
             Assert.Equal(new[] { "Paper:100", "Toner:50" }, details["serviceRows"].Select(r => r["u_Dscription"] + ":" + r["u_LineTotal"]));
             Assert.Equal("\\Uploads\\" + documentID + ".pdf#zoom=122&toolbar=0&navpanes=0", (string)details["pdfFilePath"]);
+
+            // The scanned PDF, put into the web root's Uploads after the program started, opens under its path.
+            string pdfFile = Path.Combine(webRootPath, "Uploads", documentID + ".pdf");
+            byte[] pdf = System.Text.Encoding.ASCII.GetBytes("%PDF-1.4\n%%EOF\n");
+            File.WriteAllBytes(pdfFile, pdf);
+            try
+            {
+                HttpResponseMessage response = await client.GetAsync(((string)details["pdfFilePath"]).Split('#')[0].Replace('\\', '/'));
+                Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
+                Assert.Equal("application/pdf", response.Content.Headers.ContentType.MediaType);
+                Assert.Equal(pdf, await response.Content.ReadAsByteArrayAsync());
+            }
+            finally
+            {
+                File.Delete(pdfFile);
+            }
         }
 
         [Theory]
