@@ -49,6 +49,7 @@ namespace PDFScannerCore
             }
             catch (Exception)
             {
+                throw;
             }
             return documentList;
         }
@@ -73,6 +74,7 @@ namespace PDFScannerCore
             }
             catch (Exception)
             {
+                throw;
             }
             return documentList;
         }
@@ -111,6 +113,7 @@ namespace PDFScannerCore
             }
             catch (Exception)
             {
+                throw;
             }
             return documentList;
         }
@@ -145,6 +148,7 @@ namespace PDFScannerCore
             }
             catch (Exception)
             {
+                throw;
             }
             return documentList;
         }
@@ -179,6 +183,7 @@ namespace PDFScannerCore
             }
             catch (Exception)
             {
+                throw;
             }
             return documentList;
         }
@@ -281,7 +286,7 @@ namespace PDFScannerCore
             }
             catch (Exception)
             {
-
+                throw;
             }
             return documentList;
         }
@@ -520,7 +525,7 @@ namespace PDFScannerCore
                 {
                     _returnList[0].ReturnMessage_Description = "Operation completed successfully";
 
-                    if (_document.U_IsAppr1 == "Y" && string.IsNullOrEmpty(_document.U_IsAppr2) && string.IsNullOrEmpty(_document.U_IsAppr3))
+                    if (_document.U_IsAppr1 == "Y" && string.IsNullOrEmpty(_document.U_Appr2) && string.IsNullOrEmpty(_document.U_Appr3))
                     {
                         _returnList = AddInvoice(_document, B1SESSION);
                         if (!_returnList[0].ReturnType)
@@ -528,7 +533,7 @@ namespace PDFScannerCore
                             GetRecord("UPDATE \"" + EscapeIdentifier(dataBase) + "\".\"@APINVOICE\" SET \"U_IsAppr1\" = NULL WHERE \"DocEntry\" = '" + EscapeValue(_document.DocEntry) + "'");
                         }
                     }
-                    else if (_document.U_IsAppr2 == "Y" && string.IsNullOrEmpty(_document.U_IsAppr3))
+                    else if (_document.U_IsAppr1 == "Y" && _document.U_IsAppr2 == "Y" && string.IsNullOrEmpty(_document.U_Appr3))
                     {
                         _returnList = AddInvoice(_document, B1SESSION);
                         if (!_returnList[0].ReturnType)
@@ -536,7 +541,7 @@ namespace PDFScannerCore
                             GetRecord("UPDATE \"" + EscapeIdentifier(dataBase) + "\".\"@APINVOICE\" SET \"U_IsAppr2\" = NULL WHERE \"DocEntry\" = '" + EscapeValue(_document.DocEntry) + "'");
                         }
                     }
-                    else if (_document.U_IsAppr3 == "Y")
+                    else if (_document.U_IsAppr1 == "Y" && _document.U_IsAppr2 == "Y" && _document.U_IsAppr3 == "Y")
                     {
                         _returnList = AddInvoice(_document, B1SESSION);
                         if (!_returnList[0].ReturnType)

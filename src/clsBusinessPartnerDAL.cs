@@ -16,7 +16,7 @@ namespace PDFScannerCore
         StringBuilder sbQuery = new StringBuilder();
         /// <summary>
         /// Returns the partner rows for cardcode, with contact persons attached to the first entry
-        /// only. A failure in either query leaves that list empty instead of throwing.
+        /// only. A failure in either query throws.
         /// </summary>
         public List<Entity.clsEntity_BPMaster> GetBPDetails(string cardcode, string dbName)
         {
@@ -46,7 +46,7 @@ namespace PDFScannerCore
 
                     }
                 }
-                catch { }
+                catch { throw; }
 
                 try
                 {
@@ -61,7 +61,7 @@ namespace PDFScannerCore
 
                     }
                 }
-                catch { }
+                catch { throw; }
 
                 // An unknown card code gives an empty list, so index 0 is used only when a row
                 // came back.

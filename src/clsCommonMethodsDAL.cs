@@ -177,8 +177,8 @@ namespace PDFScannerCore
             return lstApprover;
         }
         /// <summary>
-        /// Returns the API key stored for dbName in OHTY: "" when no row matches. On failure
-        /// GetRecord returns the exception message, so the result can be error text.
+        /// Returns the API key stored for dbName in OHTY: "" when no row matches. A failure
+        /// throws.
         /// </summary>
         public string GetAPIKey(string dbName)
         {

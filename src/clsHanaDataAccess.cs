@@ -179,7 +179,7 @@ namespace PDFScannerCore
             return obj;
         }
         /// <summary>
-        /// Runs an unparameterized query. Errors are caught and not rethrown.
+        /// Runs an unparameterized query. Errors are rethrown.
         /// </summary>
         public DataTable FillDatatable(string query, HanaConnection conn)
         {
@@ -195,7 +195,7 @@ namespace PDFScannerCore
 
                 return datatable;
             }
-            catch (Exception ex) { }
+            catch (Exception) { throw; }
             finally
             {
                 if (conn != null && conn.State == ConnectionState.Closed)
@@ -261,7 +261,7 @@ namespace PDFScannerCore
 
                 return dataset;
             }
-            catch (Exception ex) { }
+            catch (Exception) { throw; }
             finally
             {
                 if (conn != null && conn.State == ConnectionState.Closed)
@@ -284,7 +284,7 @@ namespace PDFScannerCore
         }
         /// <summary>
         /// Opens its own connection instead of using OpenConnection. It returns the first column of
-        /// the first row, "" when there are no rows, and the exception message on failure.
+        /// the first row, "" when there are no rows, and rethrows on failure.
         /// </summary>
         public string GetRecord(string query, params HanaParameter[] parameters)
         {
@@ -317,15 +317,15 @@ namespace PDFScannerCore
                     return result;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return ex.Message;
+                throw;
             }
 
         }
         /// <summary>
         /// Queries use positional ? markers, bound in the order the parameters are given. On
-        /// failure, message holds the exception text.
+        /// failure, message holds the exception text and the exception is rethrown.
         /// </summary>
         public DataSet FillDataset_Params(string commandText, CommandType commandType, HanaConnection conn, out string message, params HanaParameter[] parameters)
         {
@@ -349,6 +349,7 @@ namespace PDFScannerCore
             catch (Exception ex)
             {
                 message = ex.Message;
+                throw;
             }
             finally
             {

@@ -63,14 +63,15 @@ namespace PDFScannerCore.Tests
         }
 
         /// <summary>
-        /// What the approver's form sends back: the draft's details with the approver's status and remark.
+        /// What the approver's form sends back: the draft's details with the status and remark of the approver
+        /// that the template names at that level.
         /// </summary>
         private async Task<JToken> Decide(string docEntry, int approver, string status, string remark = "checked")
         {
             JObject document = await Details(docEntry);
             document["dbName"] = "COMPANY_A";
             document["userType"] = "A";
-            document["updatedBy"] = "APPR" + approver;
+            document["updatedBy"] = document["u_Appr" + approver];
             document["u_IsAppr" + approver] = status;
             document["formOpenByApproval" + approver] = true;
             document["u_ApprRem"] = remark;
@@ -133,17 +134,21 @@ namespace PDFScannerCore.Tests
         }
 
         [Fact]
-        public async Task ApprovingPostsThePurchaseInvoiceAndArchivesTheDraft()
+        public async Task ApprovingAtTheLastLevelPostsThePurchaseInvoiceAndArchivesTheDraft()
         {
             JObject draft = Draft();
             string documentID = (string)draft["U_DocumentID"];
             string docEntry = await AddDraft(draft);
 
-            JToken result = await Decide(docEntry, 1, "Y");
+            Assert.True((bool)(await Decide(docEntry, 1, "Y"))["returnType"]);
+            Assert.Null(await Find("GetBookKeeper_ArchivedDocuments", "BOOK", documentID));
+            Assert.NotNull(await Find("GetApprover_InboxDocuments", "APPR2", documentID));
+
+            JToken result = await Decide(docEntry, 2, "Y");
 
             Assert.True((bool)result["returnType"], (string)result["returnMessage_Description"]);
-            JToken approverRow = Assert.Single((await Details(docEntry))["approverRows"]);
-            Assert.Equal("APPR1:checked:Y", approverRow["u_Appr"] + ":" + approverRow["u_ApprRem"] + ":" + approverRow["u_ApprStat"]);
+            Assert.Equal(new[] { "APPR1:checked:Y", "APPR2:checked:Y" },
+                (await Details(docEntry))["approverRows"].Select(r => r["u_Appr"] + ":" + r["u_ApprRem"] + ":" + r["u_ApprStat"]));
             Assert.NotNull(await Find("GetBookKeeper_ArchivedDocuments", "BOOK", documentID));
             Assert.NotNull(await Find("GetApprover_ArchivedDocuments", "APPR1", documentID));
             Assert.Null(await Find("GetBookKeeper_ProcessedDocuments", "BOOK", documentID));
@@ -168,14 +173,14 @@ namespace PDFScannerCore.Tests
             string documentID = (string)draft["U_DocumentID"];
             string docEntry = await AddDraft(draft);
 
-            Assert.True((bool)(await Decide(docEntry, 2, "N", "wrong amount"))["returnType"]);
-            Assert.Null(await Find("GetApprover_InboxDocuments", "APPR2", documentID));
-            Assert.True((bool)(await Decide(docEntry, 1, "Y"))["returnType"]);
+            Assert.True((bool)(await Decide(docEntry, 1, "N", "wrong amount"))["returnType"]);
+            Assert.Null(await Find("GetApprover_InboxDocuments", "APPR1", documentID));
+            Assert.True((bool)(await Decide(docEntry, 2, "Y"))["returnType"]);
 
-            Assert.NotNull(await Find("GetApprover_ProcessedDocuments", "APPR1", documentID));
+            Assert.NotNull(await Find("GetApprover_ProcessedDocuments", "APPR2", documentID));
             Assert.NotNull(await Find("GetBookKeeper_ProcessedDocuments", "BOOK", documentID));
             Assert.Null(await Find("GetBookKeeper_ArchivedDocuments", "BOOK", documentID));
-            Assert.Equal(new[] { "APPR2:wrong amount:N", "APPR1:checked:Y" },
+            Assert.Equal(new[] { "APPR1:wrong amount:N", "APPR2:checked:Y" },
                 (await Details(docEntry))["approverRows"].Select(r => r["u_Appr"] + ":" + r["u_ApprRem"] + ":" + r["u_ApprStat"]));
         }
 
@@ -199,7 +204,9 @@ namespace PDFScannerCore.Tests
         [Fact]
         public async Task APurchaseInvoiceThatTheServiceLayerRefusesLeavesTheDraftInTheInbox()
         {
+            // The IT department's template has one approver, APPR2, at the first level.
             JObject draft = Draft("NOPE");
+            draft["U_Department"] = "IT";
             string documentID = (string)draft["U_DocumentID"];
             string docEntry = await AddDraft(draft);
 
@@ -207,7 +214,7 @@ namespace PDFScannerCore.Tests
 
             Assert.False((bool)result["returnType"]);
             Assert.Equal("Error occured during process: Invalid BP code 'NOPE'", (string)result["returnMessage_Description"]);
-            Assert.NotNull(await Find("GetApprover_InboxDocuments", "APPR1", documentID));
+            Assert.NotNull(await Find("GetApprover_InboxDocuments", "APPR2", documentID));
             Assert.Null(await Find("GetBookKeeper_ArchivedDocuments", "BOOK", documentID));
         }
     }

@@ -1,3 +1,4 @@
+using System.Data.Common;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -59,6 +60,14 @@ namespace PDFScannerCore.Tests
             Assert.Equal("Output 10%", (string)taxCode["name"]);
             Assert.Equal(10m, decimal.Parse((string)taxCode["rate"], System.Globalization.CultureInfo.InvariantCulture));
             Assert.Empty(await client.GetList("api/CommonMethods/TaxCode_GetDetails?taxcode=XX&dbName=COMPANY_A"));
+        }
+
+        [Fact]
+        public void AQueryOnAnUnknownCompanyDatabaseThrowsItsDatabaseError()
+        {
+            Assert.ThrowsAny<DbException>(() => new clsCommonMethodsDAL().Account_DropDownValues("NOPE"));
+            Assert.ThrowsAny<DbException>(() => new clsCommonMethodsDAL().TaxCode_GetDetails("I10", "NOPE"));
+            Assert.ThrowsAny<DbException>(() => new clsAccountDAL().GetCompanyName("NOPE"));
         }
 
         [Fact]
