@@ -216,7 +216,6 @@ namespace PDFScannerCore
                     {
                         documentList = ConvertTo<clsEntity_APInvoice_UDO>(oDataSetResult);
 
-                        string webRoot = clsVariables.WebRootPath;
                         string location = "Uploads";
                         documentList[0].PDFFilePath = "\\" + location + "\\" + documentList[0].U_DocumentID + ".pdf#zoom=122&toolbar=0&navpanes=0";
                     }
@@ -389,7 +388,6 @@ namespace PDFScannerCore
                 #endregion
 
                 string json = JsonConvert.SerializeObject(ent, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
-                JObject oJObject = JsonConvert.DeserializeObject<JObject>(json);
 
                 sap.endPoint = ConfigManager.GetServiceLayerURL() + "/b1s/v1/APINVOICE";
                 sap.patchJSON = json;
@@ -512,7 +510,6 @@ namespace PDFScannerCore
                 #endregion
 
                 string json = JsonConvert.SerializeObject(ent, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
-                JObject oJObject = JsonConvert.DeserializeObject<JObject>(json);
 
                 sap.endPoint = ConfigManager.GetServiceLayerURL() + "/b1s/v1/APINVOICE(" + _document.DocEntry + ")";
                 sap.patchJSON = json;
@@ -607,7 +604,6 @@ namespace PDFScannerCore
             #endregion
 
             string json = JsonConvert.SerializeObject(ent, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
-            JObject oJObject = JsonConvert.DeserializeObject<JObject>(json);
 
             sap.endPoint = ConfigManager.GetServiceLayerURL() + "/b1s/v1/PurchaseInvoices";
             sap.patchJSON = json;
