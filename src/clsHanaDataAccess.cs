@@ -126,12 +126,12 @@ namespace PDFScannerCore
                                     // "$1,234.50" becomes 1234.50 for decimal?. Non-nullable
                                     // targets get the raw text.
                                     value = row[columnname].ToString().Replace("$", "").Replace(",", "");
-                                    objProperty.SetValue(obj, Convert.ChangeType(value, Type.GetType(Nullable.GetUnderlyingType(objProperty.PropertyType).ToString())), null);
+                                    objProperty.SetValue(obj, Convert.ChangeType(value, Nullable.GetUnderlyingType(objProperty.PropertyType)), null);
                                 }
                                 else
                                 {
                                     value = row[columnname].ToString();
-                                    objProperty.SetValue(obj, Convert.ChangeType(value, Type.GetType(objProperty.PropertyType.ToString())), null);
+                                    objProperty.SetValue(obj, Convert.ChangeType(value, objProperty.PropertyType), null);
                                 }
                             }
 
@@ -158,8 +158,7 @@ namespace PDFScannerCore
             List<string> columnsNames = new List<string>();
             foreach (DataColumn DataColumn in dt.Columns)
                 columnsNames.Add(DataColumn.ColumnName);
-            T obj = default(T);
-            obj = Activator.CreateInstance<T>();
+            T obj = Activator.CreateInstance<T>();
             FieldInfo[] fieldInfo = typeof(T).GetFields();
             foreach (var item in fieldInfo)
             {
